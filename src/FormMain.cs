@@ -297,11 +297,12 @@ namespace Plotter
             }
             try
             {
-                TcpListener listener = new TcpListener(IPAddress.Any, Int32.Parse(_listenPortBox.Text));
+                int port = Int32.Parse(_listenPortBox.Text);
+                TcpListener listener = new TcpListener(IPAddress.Any, port);
                 listener.Start();
                 _listener = listener;
                 _listenButton.Text = "Stop";
-                ConfigLib.ListenPort = Int32.Parse(_listenPortBox.Text);
+                ConfigLib.ListenPort = port;
                 ConfigLib.SaveConfigure();
                 new Thread(() =>
                 {
