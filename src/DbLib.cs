@@ -193,7 +193,7 @@ namespace Plotter
         /// <returns></returns>
         public static double GetValue(int index, Size size, Point point)
         {
-            if (_searchedTable.Rows.Count == 0)
+            if (_searchedTable.Rows.Count == 0 || ConfigLib.DataCount == 0)
                 return -1;
             // Each table row takes XAxis pixels per enabled channel; with XAxis 2 and 7 channels
             // that is 14 pixels.
@@ -241,7 +241,7 @@ namespace Plotter
         /// <returns>datagridview row index</returns>
         public static int GetID(int index, int diff)
         {
-            if (_searchedTable.Rows.Count == 0)
+            if (_searchedTable.Rows.Count == 0 || ConfigLib.DataCount == 0)
                 return -1;
             int interval = ConfigLib.XAxis * ConfigLib.DataCount;
             int ret = index - diff / interval;

@@ -171,8 +171,6 @@ namespace Plotter
         /// </summary>
         internal void Panel_MouseMove(object sender, MouseEventArgs e)
         {
-            if (ConfigLib.DataCount == 0)
-                return;
             if (e.Button == MouseButtons.Left)
                 ShowRow(DbLib.GetID(_pressIndex, e.X - _pressX));
             // GetValue measures to the far corner of the pixel under the cursor.

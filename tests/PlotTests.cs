@@ -48,6 +48,9 @@ namespace Plotter.Tests
             ConfigLib.Data[0] = false;
             ConfigLib.DataCount = 6;
             Assert.Equal(2, DbLib.GetValue(1, size, new Point(129, 99)));
+            // with no channel enabled there is no bar
+            ConfigLib.DataCount = 0;
+            Assert.Equal(-1, DbLib.GetValue(1, size, new Point(129, 99)));
         }
 
         [Fact]
@@ -59,6 +62,8 @@ namespace Plotter.Tests
             Assert.Equal(0, DbLib.GetID(1, 7));
             Assert.Equal(0, DbLib.GetID(1, 1000));
             Assert.Equal(1, DbLib.GetID(1, -1000));
+            ConfigLib.DataCount = 0;
+            Assert.Equal(-1, DbLib.GetID(1, 7));
         }
     }
 }
