@@ -119,7 +119,6 @@ namespace Plotter
         private void ApplySettings()
         {
             _netToolbar.Visible = ConfigLib.NetWorkToolbar;
-            _portBox.SelectedItem = ConfigLib.PortName;
             _portBox.Enabled = !ConfigLib.FixedPort;
             _panel.Invalidate();
         }
