@@ -199,27 +199,27 @@ namespace Plotter
             // that is 14 pixels.
             int interval = ConfigLib.XAxis * ConfigLib.DataCount;
             // Rows are laid out from the right edge leftward, with index at the right edge.
-            int diff = index - (size.Width - point.X) / interval;
-            if (diff < 0) return -1;
-            int tempSpace = size.Width - point.X - (index - diff) * interval;
-            if (tempSpace < 0)
+            int row = index - (size.Width - point.X) / interval;
+            if (row < 0) return -1;
+            int offset = size.Width - point.X - (index - row) * interval;
+            if (offset < 0)
                 return -1;
-            int dataIndex = tempSpace / ConfigLib.XAxis;
+            int dataIndex = offset / ConfigLib.XAxis;
             if (dataIndex >= ConfigLib.DataCount)
                 return -1;
             // Within a row the slot is counted from the right, so it is flipped to match channel
             // order.
             dataIndex = ConfigLib.DataCount - dataIndex - 1;
-            int t = 0;
+            int slot = 0;
             // Only the first seven channels are searched, matching the channels read from the
             // config file.
             for (int i = 0; i < 7; i++)
             {
                 if (ConfigLib.Data[i])
                 {
-                    if (t == dataIndex)
+                    if (slot == dataIndex)
                     {
-                        double value = (double)_searchedTable.Rows[diff][i + 5];
+                        double value = (double)_searchedTable.Rows[row][i + 5];
                         // Bar height in pixels is the value times the grid pixel step divided by
                         // the YAxis scale.
                         int height = Convert.ToInt32(value * FormMain._interval / ConfigLib.YAxis);
@@ -227,7 +227,7 @@ namespace Plotter
                             return value;
                         return -1;
                     }
-                    t++;
+                    slot++;
                 }
             }
             return -1;
@@ -284,45 +284,45 @@ namespace Plotter
             }
             else
             {
-                string temp = "";
+                string filter = "";
                 if (searchFilter._IsDateTime)
                 {
                     if (searchFilter._IsFrom && searchFilter._IsTo)
-                        temp = "DateTime>='" + searchFilter._FromDateTime + "' AND DateTime<='" + searchFilter._ToDateTime + "'";
+                        filter = "DateTime>='" + searchFilter._FromDateTime + "' AND DateTime<='" + searchFilter._ToDateTime + "'";
                     else if (searchFilter._IsFrom)
-                        temp = "DateTime>='" + searchFilter._FromDateTime + "'";
+                        filter = "DateTime>='" + searchFilter._FromDateTime + "'";
                     else if (searchFilter._IsTo)
-                        temp = "DateTime<='" + searchFilter._ToDateTime + "'";
+                        filter = "DateTime<='" + searchFilter._ToDateTime + "'";
                     else
                     {
                         // With neither bound set, the filter covers the whole selected day, from
                         // midnight up to but not including the next midnight.
-                        DateTime odt = new DateTime(searchFilter._Date.Year, searchFilter._Date.Month, searchFilter._Date.Day);
-                        DateTime ndt = odt + new TimeSpan(1, 0, 0, 0);
-                        temp = "DateTime>='" + odt + "' AND DateTime<'" + ndt + "'";
+                        DateTime day = new DateTime(searchFilter._Date.Year, searchFilter._Date.Month, searchFilter._Date.Day);
+                        DateTime nextDay = day + new TimeSpan(1, 0, 0, 0);
+                        filter = "DateTime>='" + day + "' AND DateTime<'" + nextDay + "'";
                     }
                 }
                 else
                 {
-                    temp = "";
+                    filter = "";
                     for (int i = 0; i < ConfigLib.DataNames.Length; i++)
                     {
                         if (ConfigLib.Data[i])
                         {
-                            if (temp != "")
-                                temp += " OR ";
+                            if (filter != "")
+                                filter += " OR ";
                             // Brackets and backslashes in the name are escaped so it works as a
                             // DataTable column reference.
-                            temp += "[" + ConfigLib.DataNames[i].Replace("\\", "\\\\").Replace("]", "\\]") + "]>=" + searchFilter._Value;
+                            filter += "[" + ConfigLib.DataNames[i].Replace("\\", "\\\\").Replace("]", "\\]") + "]>=" + searchFilter._Value;
                         }
                     }
                 }
                 // With no channel enabled the expression is empty, and Select then returns every
                 // row.
-                DataRow[] ldatarow = _table.Select(temp);
-                if (ldatarow != null)
+                DataRow[] drows = _table.Select(filter);
+                if (drows != null)
                 {
-                    foreach (DataRow dr in ldatarow)
+                    foreach (DataRow dr in drows)
                     {
                         _searchedTable.Rows.Add(dr.ItemArray);
                     }
