@@ -172,8 +172,8 @@ namespace Plotter
                     double lfeAvg = 0;
                     double lfeRAvg = 0;
                     double lfeMedian = 0;
-                     _table.Rows.Add(deviceModel, deviceID, location, date, time, rfValue, lfmValue, lfeValue, lfhValue, lfeEHValue, lfhEHValue, flag, lfeRing, lfeDsp, lfeFft, lfeADC, lfeMax, lfeMin, lfeAvg, lfeRAvg, lfeMedian, dateTime);
-                      _searchedTable.Rows.Add(deviceModel, deviceID, location, date, time, rfValue, lfmValue, lfeValue, lfhValue, lfeEHValue, lfhEHValue, flag, lfeRing, lfeDsp, lfeFft, lfeADC, lfeMax, lfeMin, lfeAvg, lfeRAvg, lfeMedian, dateTime);
+                    _table.Rows.Add(deviceModel, deviceID, location, date, time, rfValue, lfmValue, lfeValue, lfhValue, lfeEHValue, lfhEHValue, flag, lfeRing, lfeDsp, lfeFft, lfeADC, lfeMax, lfeMin, lfeAvg, lfeRAvg, lfeMedian, dateTime);
+                    _searchedTable.Rows.Add(deviceModel, deviceID, location, date, time, rfValue, lfmValue, lfeValue, lfhValue, lfeEHValue, lfhEHValue, flag, lfeRing, lfeDsp, lfeFft, lfeADC, lfeMax, lfeMin, lfeAvg, lfeRAvg, lfeMedian, dateTime);
                     return true;
                 }
             }
