@@ -247,7 +247,7 @@ namespace Plotter
             int ret = index - diff / interval;
             // The result is clamped into the valid row range rather than returning -1.
             if (ret < 0) return 0;
-            else if (ret >= _searchedTable.Rows.Count) return ret = _searchedTable.Rows.Count - 1;
+            else if (ret >= _searchedTable.Rows.Count) return _searchedTable.Rows.Count - 1;
             return ret;
         }
 
