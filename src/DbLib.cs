@@ -234,9 +234,9 @@ namespace Plotter
         }
 
         /// <summary>
-        /// convert datagridview row index from otherwise row index and move distance
+        /// convert datagridview row index from a starting row index and a move distance
         /// </summary>
-        /// <param name="index">otherwise row index</param>
+        /// <param name="index">starting row index</param>
         /// <param name="diff">distance</param>
         /// <returns>datagridview row index</returns>
         public static int GetID(int index, int diff)
